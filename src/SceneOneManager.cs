@@ -32,7 +32,7 @@ public class SceneOneManager : GameSceneManager
 	public GameObject gamePlayInstructionPanelOnGyro;
 	public GameObject coinPanel;
 	public Button buttonContinuePlaying;
-	public ImageAnimation imageAnimation;
+	public SpriteAnimation imageAnimation;
 	public GameObject explosionParticlePrefab;
 
 	public GameObject inHouseVideoAdBoxGameOver;
