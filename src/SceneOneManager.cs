@@ -241,11 +241,6 @@ public class SceneOneManager : GameSceneManager
 		Firebase.Analytics.FirebaseAnalytics.SetUserProperty("like_background_music", GameManager.Instance.IsBackgroundMusicOn ? "YES" : "NO");
 		Firebase.Analytics.FirebaseAnalytics.SetUserProperty("like_sound", GameManager.Instance.IsSoundEffectOn ? "YES" : "NO");
 
-		Firebase.Analytics.FirebaseAnalytics.LogEvent("scene_open", "name", "ScenePlay");
-		Firebase.Analytics.FirebaseAnalytics.SetUserProperty("gyro_enabled", isGyroSensorEnabled ? "YES" : "NO");
-		Firebase.Analytics.FirebaseAnalytics.SetUserProperty("like_background_music", GameManager.Instance.IsBackgroundMusicOn ? "YES" : "NO");
-		Firebase.Analytics.FirebaseAnalytics.SetUserProperty("like_sound", GameManager.Instance.IsSoundEffectOn ? "YES" : "NO");
-
 		yield return null;
 	}
 
