@@ -123,10 +123,8 @@ namespace UnityEngine
 		}
 
 		public static int GetInt(string key, int defaultValue) => Get(s => s.ints, key, defaultValue);
-		public static int GetInt(string key) => GetInt(key, 0);
 		public static void SetInt(string key, int value) => Set(s => s.ints, key, value);
 		public static float GetFloat(string key, float defaultValue) => Get(s => s.floats, key, defaultValue);
-		public static float GetFloat(string key) => GetFloat(key, 0f);
 		public static void SetFloat(string key, float value) => Set(s => s.floats, key, value);
 		public static string GetString(string key, string defaultValue) => Get(s => s.strings, key, defaultValue);
 		public static string GetString(string key) => GetString(key, "");
@@ -138,34 +136,6 @@ namespace UnityEngine
 			{
 				Store s = Current();
 				return s.ints.ContainsKey(key) || s.floats.ContainsKey(key) || s.strings.ContainsKey(key);
-			}
-		}
-
-		public static void DeleteKey(string key)
-		{
-			lock (gate)
-			{
-				Remove(Current(), key);
-				Write();
-			}
-		}
-
-		public static void DeleteAll()
-		{
-			lock (gate)
-			{
-				Current();
-				store = new Store();
-				Write();
-			}
-		}
-
-		public static void Save()
-		{
-			lock (gate)
-			{
-				Current();
-				Write();
 			}
 		}
 	}
