@@ -91,6 +91,10 @@ public static class Scenes
 		Camera().gameObject.AddComponent<ScreenshotHandler>();
 		Audio("EffectsAudio", null, 1, AudioManager.SoundName.PlayerDie, AudioManager.SoundName.CoinCollected);
 		new GameObject("PlayerData").AddComponent<PlayerData>();
+		GameObject ground = new GameObject("Ground");
+		ground.tag = "Ground";
+		ground.transform.position = new Vector3(0, -5.5f, 0);
+		ground.AddComponent<BoxCollider2D>().size = new Vector2(20, 1);
 
 		GameObject risingText = Engine.Prefab(new GameObject("RisingText"));
 		risingText.AddComponent<RisingText>();

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: cameras, sprite renderers' bounds and simple 2D physics (gravity,
-// velocity, and enter messages for overlapping colliders).
+// velocity, bodies stopped by static colliders, and enter messages for overlapping colliders).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -129,6 +129,8 @@ namespace UnityEngine
 					touching.Add((a, b));
 					if (!contacts.Contains((a, b)))
 						entered.Add((a, b));
+					if (!a.isTrigger && !b.isTrigger)
+						Separate(a.attachedRigidbody == null ? b : a, a.attachedRigidbody == null ? a : b);
 				}
 			contacts = touching;
 			foreach ((Collider2D a, Collider2D b) in entered)
@@ -144,6 +146,32 @@ namespace UnityEngine
 					Engine.SendTo(b.gameObject, "OnCollisionEnter2D", new Collision2D { collider = a, otherCollider = b });
 				}
 			}
+		}
+
+		/// <summary>
+		/// A body that runs into a collider without a body (the ground) is pushed back out along the
+		/// shallower axis and stops moving along it.
+		/// </summary>
+		static void Separate(Collider2D mover, Collider2D solid)
+		{
+			if (solid.attachedRigidbody != null)
+				return;
+			Bounds a = mover.bounds, b = solid.bounds;
+			float dx = (a.size.x + b.size.x) / 2 - Mathf.Abs(a.center.x - b.center.x);
+			float dy = (a.size.y + b.size.y) / 2 - Mathf.Abs(a.center.y - b.center.y);
+			Rigidbody2D body = mover.attachedRigidbody;
+			Vector3 position = body.transform.position;
+			if (dy < dx)
+			{
+				position.y += a.center.y > b.center.y ? dy : -dy;
+				body.velocity = new Vector2(body.velocity.x, 0f);
+			}
+			else
+			{
+				position.x += a.center.x > b.center.x ? dx : -dx;
+				body.velocity = new Vector2(0f, body.velocity.y);
+			}
+			body.transform.position = position;
 		}
 
 		static bool Overlap(Bounds a, Bounds b)
