@@ -128,7 +128,7 @@ public static class Host
 		GameObject[] active = Engine.SceneObjects.Where(g => g.activeInHierarchy).ToArray();
 		StringBuilder look = new StringBuilder();
 		look.AppendLine("scene: " + Engine.activeScene);
-		look.AppendLine("panels: " + string.Join(", ", active.Where(g => g.name.EndsWith("Panel") || g.name.EndsWith("Menu") || g.name.EndsWith("Box")).Select(g => g.name)));
+		look.AppendLine("panels: " + string.Join(", ", active.Where(g => g.name.Contains("Panel") || g.name.EndsWith("Menu") || g.name.Contains("Box")).Select(g => g.name)));
 		foreach (GameObject go in active)
 		{
 			string text = go.GetComponent<Text>()?.text ?? go.GetComponent<TMP_Text>()?.text;

@@ -15,7 +15,9 @@ namespace UnityEngine
 		public void Play()
 		{
 			isPlaying = true;
-			Debug.Log("sound: play " + clip?.name + " (volume " + volume.ToString(CultureInfo.InvariantCulture) + ")");
+			// A source without a clip (a video's sound) plays nothing of its own.
+			if (clip != null)
+				Debug.Log("sound: play " + clip.name + " (volume " + volume.ToString(CultureInfo.InvariantCulture) + ")");
 		}
 
 		public void Pause()
