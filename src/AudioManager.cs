@@ -54,11 +54,15 @@ public class AudioManager : MonoBehaviour
 		AudioSource source = sources[name];
 		if (name == SoundName.BackgroundMusic)
 		{
-			if (!GameManager.Instance.IsBackgroundMusicOn && !force)
+			// A forced play is the Settings preview: it keeps the live volume from ChangeVolume.
+			if (!force)
 			{
-				return;
+				source.volume = GameManager.Instance.BackgroundMusicValue;
+				if (!GameManager.Instance.IsBackgroundMusicOn)
+				{
+					return;
+				}
 			}
-			source.volume = GameManager.Instance.BackgroundMusicValue;
 		}
 		else
 		{

@@ -104,6 +104,8 @@ public class Settings : MonoBehaviour
         isBackgroundMusicOn = GameManager.Instance.IsBackgroundMusicOn;
         isSoundEffectOn = GameManager.Instance.IsSoundEffectOn;
         isGyroSensorOn = GameManager.Instance.IsGyroSensorEnabled;
+        backgroundMusicSlider.value = currentBackgroundMusicValue;
+        soundEffectSlider.value = currentSoundEffectValue;
 
 
         // Puts the live music volume back to the stored value, undoing any unsaved slider preview.
