@@ -449,13 +449,13 @@ public class SceneOneManager : GameSceneManager
 		timer.Enabled = true;
 		GameManager.Instance.IsGameOver = false;
 		// timeScale grows by half of itself each frame: 0.1, 0.15, 0.225, 0.34, 0.51, 0.76 and
-		// then past 1. That is about six frames from slow motion to normal speed.
+		// then 1. That is about six frames from slow motion to normal speed.
 		Time.timeScale = 0.1f;
 
 		while (Time.timeScale < 1f)
 		{
 			float value = Time.timeScale * 0.5f;
-			if (value < 1f)
+			if (Time.timeScale + value < 1f)
 			{
 				Time.timeScale += value;
 			}
