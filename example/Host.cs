@@ -77,6 +77,9 @@ public static class Host
 				Button button = Find(argument)?.GetComponent<Button>();
 				if (button == null || !button.interactable)
 					return "no active button " + argument;
+				// A fading screen blocks taps, as the faders' CanvasGroups do.
+				if (Object.FindObjectsOfType<CanvasGroup>().Any(fader => fader.blocksRaycasts))
+					return "blocked by the fader";
 				button.onClick.Invoke();
 				break;
 			case "slide":

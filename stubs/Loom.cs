@@ -10,7 +10,7 @@ public class Loom : MonoBehaviour
 	private static Loom instance;
 
 	// The queue is safe from any thread; the action runs in the Loom's Update of a later frame.
-	// Like the original, the Loom object is made on first use (the game's callers are all on the main thread).
+	// The Loom object is made on first use, on the main thread where all the game's callers are.
 	public static void QueueOnMainThread(Action action)
 	{
 		lock (sync)
