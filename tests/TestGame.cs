@@ -88,7 +88,7 @@ public sealed class TestGame : IDisposable
 	/// </summary>
 	public static SceneOneManager Play()
 	{
-		WaitFor(() => Active("MainMenu") && !Active("CircularProgressBar") && Find<CanvasGroup>("Fader").alpha == 0);
+		WaitFor(() => Active("MainMenu") && !Active("CircularProgressBar") && !Find<CanvasGroup>("Fader").blocksRaycasts);
 		Run("click ButtonPlay");
 		WaitFor(() => Engine.activeScene == "ScenePlay");
 		Host.Frame();
