@@ -129,11 +129,9 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
-		public float length { get; private set; }
-
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
 		{
-			return new AudioClip { name = name, length = (float)lengthSamples / frequency };
+			return new AudioClip { name = name };
 		}
 	}
 

@@ -128,7 +128,6 @@ namespace UnityEngine
 		internal bool persistent;
 
 		public string tag = "Untagged";
-		public int layer;
 
 		public Transform transform { get; private set; }
 
@@ -180,11 +179,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public T GetComponentInChildren<T>(bool includeInactive = false)
-		{
-			return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-		}
-
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			List<T> found = new List<T>();
@@ -232,7 +226,6 @@ namespace UnityEngine
 
 		public bool CompareTag(string tag) { return gameObject.CompareTag(tag); }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 	}
 
@@ -252,8 +245,6 @@ namespace UnityEngine
 					Engine.Send(mb, value ? "OnEnable" : "OnDisable");
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return enabledField && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -289,11 +280,6 @@ namespace UnityEngine
 			if (routine != null && routine.owner == this)
 				routine.done = true;
 		}
-
-		public void StopAllCoroutines()
-		{
-			Engine.StopCoroutines(this);
-		}
 	}
 
 	public class Transform : Component
@@ -307,8 +293,6 @@ namespace UnityEngine
 
 		public Transform parent { get { return parentField; } set { SetParent(value); } }
 		public Transform root { get { return parentField == null ? this : parentField.root; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 
 		public void SetParent(Transform newParent, bool worldPositionStays = true)
 		{
@@ -371,19 +355,9 @@ namespace UnityEngine
 			localRotation = localRotation * Quaternion.Euler(eulers);
 		}
 
-		public void Rotate(float xAngle, float yAngle, float zAngle)
-		{
-			Rotate(new Vector3(xAngle, yAngle, zAngle));
-		}
-
-		public void Translate(Vector3 translation)
-		{
-			position = position + rotation * translation;
-		}
-
 		public void Translate(float x, float y, float z)
 		{
-			Translate(new Vector3(x, y, z));
+			position = position + rotation * new Vector3(x, y, z);
 		}
 
 		internal List<GameObject> Tree()
@@ -449,7 +423,6 @@ namespace UnityEngine
 		volatile bool done;
 		public bool isDone { get { return done; } internal set { done = value; } }
 		public float progress { get; internal set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	/// <summary>

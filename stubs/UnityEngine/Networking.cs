@@ -120,7 +120,6 @@ namespace UnityEngine.Networking
 		public bool isNetworkError { get; private set; }
 		public bool isHttpError { get; private set; }
 		public string error { get; private set; }
-		public long responseCode { get; private set; }
 
 		public void SetRequestHeader(string name, string value)
 		{
@@ -129,13 +128,12 @@ namespace UnityEngine.Networking
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
-			UnityWebRequestAsyncOperation operation = new UnityWebRequestAsyncOperation(this);
+			UnityWebRequestAsyncOperation operation = new UnityWebRequestAsyncOperation();
 			Task.Run(async () =>
 			{
 				try
 				{
 					Http.Response r = await Http.Send(url, method, uploadHandler?.data, headers);
-					responseCode = r.code;
 					if (downloadHandler != null)
 					{
 						downloadHandler.data = r.body;
@@ -161,12 +159,6 @@ namespace UnityEngine.Networking
 
 	public class UnityWebRequestAsyncOperation : AsyncOperation
 	{
-		internal UnityWebRequestAsyncOperation(UnityWebRequest request)
-		{
-			webRequest = request;
-		}
-
-		public UnityWebRequest webRequest { get; }
 	}
 
 	public abstract class UploadHandler

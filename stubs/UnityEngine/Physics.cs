@@ -7,7 +7,6 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public RenderTexture targetTexture;
 
@@ -74,21 +73,16 @@ namespace UnityEngine
 	public class Collision2D
 	{
 		public Collider2D collider;
-		public Collider2D otherCollider;
-		public GameObject gameObject { get { return collider.gameObject; } }
-		public Rigidbody2D rigidbody { get { return collider.attachedRigidbody; } }
 	}
 
 	public class Rigidbody2D : Component
 	{
 		public Vector2 velocity;
 		public float gravityScale = 1f;
-		public float mass = 1f;
-		public bool isKinematic;
 
 		public void AddForce(Vector2 force)
 		{
-			velocity += force / mass * Time.fixedDeltaTime;
+			velocity += force * Time.fixedDeltaTime;
 		}
 	}
 
@@ -113,8 +107,7 @@ namespace UnityEngine
 			float dt = Time.fixedDeltaTime;
 			foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
 			{
-				if (!body.isKinematic)
-					body.velocity += gravity * body.gravityScale * dt;
+				body.velocity += gravity * body.gravityScale * dt;
 				body.transform.position += (Vector3)(body.velocity * dt);
 			}
 			Collider2D[] colliders = Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled).ToArray();
@@ -142,8 +135,8 @@ namespace UnityEngine
 				}
 				else
 				{
-					Engine.SendTo(a.gameObject, "OnCollisionEnter2D", new Collision2D { collider = b, otherCollider = a });
-					Engine.SendTo(b.gameObject, "OnCollisionEnter2D", new Collision2D { collider = a, otherCollider = b });
+					Engine.SendTo(a.gameObject, "OnCollisionEnter2D", new Collision2D { collider = b });
+					Engine.SendTo(b.gameObject, "OnCollisionEnter2D", new Collision2D { collider = a });
 				}
 			}
 		}

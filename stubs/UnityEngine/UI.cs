@@ -12,8 +12,6 @@ namespace UnityEngine.Events
 		private readonly List<UnityAction> listeners = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) => listeners.Add(call);
-		public void RemoveListener(UnityAction call) => listeners.Remove(call);
-		public void RemoveAllListeners() => listeners.Clear();
 
 		public void Invoke()
 		{
@@ -29,8 +27,6 @@ namespace UnityEngine.Events
 		private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
 		public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-		public void RemoveAllListeners() => listeners.Clear();
 
 		public void Invoke(T0 arg0)
 		{
@@ -58,7 +54,6 @@ namespace UnityEngine.UI
 	public class Text : MaskableGraphic
 	{
 		public string text = "";
-		public int fontSize = 14;
 	}
 
 	public class Image : MaskableGraphic
@@ -92,22 +87,15 @@ namespace UnityEngine.UI
 		}
 
 		public SliderEvent onValueChanged = new SliderEvent();
-		private float min, max = 1, current;
-		private bool whole;
+		private float max = 1, current;
 
-		// Like Unity, changing the range or wholeNumbers re-clamps the value.
-		public float minValue { get => min; set { min = value; Set(current); } }
+		// Like Unity, changing the range re-clamps the value.
 		public float maxValue { get => max; set { max = value; Set(current); } }
-		public bool wholeNumbers { get => whole; set { whole = value; Set(current); } }
 		public float value { get => current; set => Set(value); }
 
 		private void Set(float input)
 		{
-			float next = Mathf.Clamp(input, min, max);
-			if (whole)
-			{
-				next = Mathf.RoundToInt(next);
-			}
+			float next = Mathf.Clamp(input, 0f, max);
 			if (next != current)
 			{
 				current = next;
