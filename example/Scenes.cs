@@ -39,7 +39,7 @@ public static class Scenes
 		Button("ButtonRemoveAds", main, menu.RemoveAds);
 		Button("ButtonShare", main, menu.OnShare);
 		Button("ButtonQuit", main, menu.OnGameQuit);
-		menu.internalSettingButton = Button("ButtonInternalSettings", main, menu.Settings).gameObject;
+		menu.internalSettingButton = Button("ButtonInternalSettings", main, null).gameObject;
 
 		menu.SettingMenu = Ui("SettingsMenu", canvas);
 		menu.SettingMenu.SetActive(false);
