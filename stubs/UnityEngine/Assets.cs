@@ -25,7 +25,6 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		public string text { get; internal set; }
-		public byte[] bytes { get; internal set; }
 	}
 
 	public enum TextureFormat { RGB24, ARGB32, RGBA32 }
@@ -176,8 +175,7 @@ namespace UnityEngine
 			string extension = Path.GetExtension(file).ToLowerInvariant();
 			if (extension == ".json" || extension == ".txt")
 			{
-				byte[] bytes = File.ReadAllBytes(file);
-				asset = new TextAsset { bytes = bytes, text = File.ReadAllText(file) };
+				asset = new TextAsset { text = File.ReadAllText(file) };
 			}
 			else if (extension == ".png")
 			{

@@ -64,7 +64,6 @@ namespace UnityEngine
 		public float sqrMagnitude => x * x + y * y + z * z;
 		public float magnitude => (float)Math.Sqrt(sqrMagnitude);
 
-
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 		public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
@@ -247,10 +246,6 @@ namespace UnityEngine
 			get => extents * 2f;
 			set => extents = value * 0.5f;
 		}
-
-		public Vector3 min => center - extents;
-		public Vector3 max => center + extents;
-
 
 		public override string ToString() => "Center: " + center + ", Extents: " + extents;
 	}
