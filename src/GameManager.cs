@@ -169,13 +169,9 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Seconds played, added at each game over.
+	/// Seconds played since the game started, added at each game over; not stored.
 	/// </summary>
-	public int LastSessionTime
-	{
-		get { return PlayerPrefs.GetInt("LastSessionTime", 0); }
-		set { PlayerPrefs.SetInt("LastSessionTime", value); }
-	}
+	public int LastSessionTime { get; set; }
 
 	public int TotalPlayedTime
 	{
