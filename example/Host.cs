@@ -100,6 +100,10 @@ public static class Host
 			case "touch":
 				Input.AddTouch(new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)));
 				break;
+			case "tilt":
+				// As a device's tilt would; it stays until the next tilt.
+				Input.gyro.gravity = new Vector3(float.Parse(argument, CultureInfo.InvariantCulture), 0, 0);
+				break;
 			case "focus":
 				Engine.SendToAll("OnApplicationFocus", argument == "on");
 				break;
@@ -124,7 +128,8 @@ public static class Host
 	}
 
 	/// <summary>
-	/// The scene, its active panels, every active text, the ship and the pooled objects in play.
+	/// The scene, its active panels, buttons and loading indicators, every active text, the ship and
+	/// the pooled objects in play.
 	/// </summary>
 	public static string Look()
 	{
@@ -132,6 +137,8 @@ public static class Host
 		StringBuilder look = new StringBuilder();
 		look.AppendLine("scene: " + Engine.activeScene);
 		look.AppendLine("panels: " + string.Join(", ", active.Where(g => g.name.Contains("Panel") || g.name.EndsWith("Menu") || g.name.Contains("Box")).Select(g => g.name)));
+		look.AppendLine("buttons: " + string.Join(", ", active.Where(g => g.GetComponent<Button>() != null).Select(g => g.name))
+			+ "; loading: " + string.Join(", ", active.Where(g => g.name.EndsWith("ProgressBar")).Select(g => g.name + (g.GetComponent<Slider>() != null ? " " + g.GetComponent<Slider>().value : ""))));
 		foreach (GameObject go in active)
 		{
 			string text = go.GetComponent<Text>()?.text ?? go.GetComponent<TMP_Text>()?.text;

@@ -5,7 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// Starts the game and reads one command a line from standard input (see README.md). The game
-/// server's address comes from the first argument or GAME_SERVER_URL.
+/// server's address comes from the first argument or GAME_SERVER_URL; the device from GAME_PLATFORM
+/// (a RuntimePlatform name, LinuxPlayer when unset) and GAME_GYROSCOPE (1: it has a gyroscope).
 /// </summary>
 public static class Program
 {
@@ -21,6 +22,8 @@ public static class Program
 			commands.CompleteAdding();
 		}) { IsBackground = true }.Start();
 
+		Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), Environment.GetEnvironmentVariable("GAME_PLATFORM") ?? "LinuxPlayer", true);
+		SystemInfo.supportsGyroscope = Environment.GetEnvironmentVariable("GAME_GYROSCOPE") == "1";
 		Host.Start(serverUrl);
 		while (!Engine.quitRequested && !commands.IsCompleted)
 		{
