@@ -77,6 +77,20 @@ public class RunTests
 			TestGame.Run("key UpArrow");
 			Assert.Equal(Status.PLAY, run.CurrentSceneStatus);
 
+			// As a phone: a touch while tilted left jumps left, even on the right half; a tilt to
+			// the right then drifts the ship right.
+			Application.platform = RuntimePlatform.Android;
+			PlayerController ship = Object.FindObjectOfType<PlayerController>();
+			float x = ship.transform.position.x;
+			TestGame.Run("tilt -0.5");
+			TestGame.Run("touch 900 500");
+			Host.Wait(0.2);
+			Assert.True(ship.transform.position.x < x);
+			x = ship.transform.position.x;
+			TestGame.Run("tilt 0.5");
+			Host.Wait(0.5);
+			Assert.True(ship.transform.position.x > x);
+
 			game.Start();
 			TestGame.WaitFor(() => TestGame.Active("ButtonPlayOnTap") && !TestGame.Active("CircularProgressBar") && Clear);
 			TestGame.Run("click ButtonPlayOnTap");

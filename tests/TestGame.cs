@@ -28,6 +28,7 @@ public sealed class TestGame : IDisposable
 		Application.temporaryCachePath = Path.Combine(folder, "cache");
 		Application.platform = RuntimePlatform.LinuxPlayer;
 		SystemInfo.supportsGyroscope = false;
+		Input.gyro.gravity = Vector3.zero;
 		Console.SetOut(TextWriter.Synchronized(output));
 		if (withServer)
 			Server = new AdServer.Server(FreePort());
