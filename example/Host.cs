@@ -138,7 +138,7 @@ public static class Host
 		look.AppendLine("scene: " + Engine.activeScene);
 		look.AppendLine("panels: " + string.Join(", ", active.Where(g => g.name.Contains("Panel") || g.name.EndsWith("Menu") || g.name.Contains("Box")).Select(g => g.name)));
 		look.AppendLine("buttons: " + string.Join(", ", active.Where(g => g.GetComponent<Button>() != null).Select(g => g.name))
-			+ "; loading: " + string.Join(", ", active.Where(g => g.name.EndsWith("ProgressBar")).Select(g => g.name + (g.GetComponent<Slider>() != null ? " " + g.GetComponent<Slider>().value : ""))));
+			+ "; loading: " + string.Join(", ", active.Where(g => g.name.EndsWith("ProgressBar")).Select(g => g.name + (g.GetComponent<Slider>() is Slider bar ? " " + bar.value : ""))));
 		foreach (GameObject go in active)
 		{
 			string text = go.GetComponent<Text>()?.text ?? go.GetComponent<TMP_Text>()?.text;
