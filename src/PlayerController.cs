@@ -378,7 +378,8 @@ public class PlayerController : MonoBehaviour
 					}
 					//Otherwise
 					else if (movementDirection == MovementDirection.IDLE ||
-						movementDirection == MovementDirection.RIGHT)     //Check if the player is idle or moving to the right
+						movementDirection == MovementDirection.LEFT ||
+						movementDirection == MovementDirection.RIGHT)     //Check if the player is idle or moving to the left or right
 					{
 						//Calculate the new horizontal speed using the horizontal acceleration and a base horizontal speed value
 						hSpeed = hAcceleration * speedHorizontal;

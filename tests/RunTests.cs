@@ -78,7 +78,7 @@ public class RunTests
 			Assert.Equal(Status.PLAY, run.CurrentSceneStatus);
 
 			// As a phone: a touch while tilted left jumps left, even on the right half; a tilt to
-			// the right then drifts the ship right.
+			// the right then drifts the ship right, and one to the left drifts it left.
 			Application.platform = RuntimePlatform.Android;
 			PlayerController ship = Object.FindObjectOfType<PlayerController>();
 			float x = ship.transform.position.x;
@@ -90,6 +90,10 @@ public class RunTests
 			TestGame.Run("tilt 0.5");
 			Host.Wait(0.5);
 			Assert.True(ship.transform.position.x > x);
+			x = ship.transform.position.x;
+			TestGame.Run("tilt -0.5");
+			Host.Wait(0.5);
+			Assert.True(ship.transform.position.x < x);
 
 			game.Start();
 			TestGame.WaitFor(() => TestGame.Active("ButtonPlayOnTap") && !TestGame.Active("CircularProgressBar") && Clear);
