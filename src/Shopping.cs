@@ -86,7 +86,7 @@ public class Shopping : MonoBehaviour
     {
         if(adMob != null && adMob.IsAdLoaded(AdMob.AdType.RewardVideoAd))
         {
-            // Music is stopped while the ad plays and restarted in HandleRewardBasedVideoRewarded.
+            // Music is stopped while the ad plays and restarted when it closes, rewarded or not.
             GameManager.Instance.BackgroundAudioManager.Stop(AudioManager.SoundName.BackgroundMusic);
             adMob.ShowAd(AdMob.AdType.RewardVideoAd);
         }
@@ -156,7 +156,8 @@ public class Shopping : MonoBehaviour
                 if (ship.Cost <= GameManager.Instance.TotalDiamonds)
                 {
                     GameManager.Instance.TotalDiamonds -= ship.Cost;
-                    // The label is set directly here; the count-up fields are not changed.
+                    // The label is set directly here, and the count-up fields follow the new balance.
+                    currentMaxScore = currentScore = GameManager.Instance.TotalDiamonds;
                     totalDiamondsText.text = GameManager.Instance.TotalDiamonds.ToString("#,###0");
                     ship.IsLocked = false;
                     string str = JsonUtility.ToJson(shipDataHolder);
@@ -194,7 +195,8 @@ public class Shopping : MonoBehaviour
     public void HandleRewardBasedVideoClosed(object sender, System.EventArgs args)
     {
         rewardVideoPanel.SetActive(false);
-        adMob.LoadAds(AdMob.AdType.InterstitialAd);
+        GameManager.Instance.BackgroundAudioManager.Play(AudioManager.SoundName.BackgroundMusic,false);
+        adMob.LoadAds(AdMob.AdType.RewardVideoAd);
     }
 
     public void HandleRewardBasedVideoRewarded(object sender, Reward args)

@@ -228,15 +228,18 @@ public class MenuTests
 		using (TestGame game = new TestGame())
 		{
 			WaitForHome();
-			GameManager.Instance.TotalDiamonds = 10;
+			GameManager.Instance.TotalDiamonds = 60;
 			Open("ButtonShop", "ShoppingMenu");
 			Assert.True(TestGame.Active("RewardVideoPanel"));
 			Assert.Equal("50", TestGame.Text("TextRewardVideoPoint"));
+			TestGame.Run("click ShipCell1");
+			Assert.Equal("10", TestGame.Text("TextTotalDiamonds"));
 
+			// The reward counts up from the balance left after the purchase, and a new video is offered.
 			TestGame.Run("click ButtonRewardVideo");
 			Assert.Contains("ads: reward video shown", game.Log);
 			Assert.Equal(60, GameManager.Instance.TotalDiamonds);
-			Assert.False(TestGame.Active("RewardVideoPanel"));
+			Assert.True(TestGame.Active("RewardVideoPanel"));
 			Assert.True(MusicPlaying());
 			HashSet<string> shown = new HashSet<string>();
 			TestGame.WaitFor(() =>
