@@ -78,7 +78,7 @@ public class CallRestAPI
 
             sb.Append("action");
             sb.Append("=");
-            sb.Append(action);
+            sb.Append(Uri.EscapeDataString(action));
             int i = 0;
            
             foreach (string key in bundle.Keys)
@@ -87,9 +87,9 @@ public class CallRestAPI
                 bundle.TryGetValue(key, out value);
                 
                 sb.Append("&");
-                sb.Append(key);
+                sb.Append(Uri.EscapeDataString(key));
                 sb.Append("=");
-                sb.Append(value);
+                sb.Append(Uri.EscapeDataString(value));
                 i++;
             }
         }

@@ -249,8 +249,8 @@ public class GameManager : MonoBehaviour
 			{ "total_diamonds", TotalDiamonds.ToString() },
 			{ "total_played_time", TotalPlayedTime.ToString() },
 			{ "last_session_time", LastSessionTime.ToString() },
-			{ "selected_ship", Uri.EscapeDataString(SelectedShipName) },
-			{ "selected_skin", Uri.EscapeDataString(SelectedSkinName) }
+			{ "selected_ship", SelectedShipName },
+			{ "selected_skin", SelectedSkinName }
 		};
 		StartCoroutine(callRestAPI.PostDataUsingGetMethod(serverUrl, "user_details", bundle, OnUserDetailsSent));
 	}

@@ -88,10 +88,10 @@ public class ToolTests
 
 			string answer = null;
 			float sent = Time.realtimeSinceStartup;
-			Dictionary<string, string> bundle = new Dictionary<string, string> { { "best_score", "7" }, { "selected_ship", "SHIP1" } };
+			Dictionary<string, string> bundle = new Dictionary<string, string> { { "best_score", "7" }, { "selected_ship", "SHIP1" }, { "selected_skin", "SKIN #2&3" } };
 			runner.StartCoroutine(api.PostDataUsingGetMethod(game.Server.Url, "user_details", bundle, (a, result) => answer = result));
 			TestGame.WaitFor(() => game.Server.UserDetails.Count == 1);
-			Assert.Equal("action=user_details&best_score=7&selected_ship=SHIP1", game.Server.UserDetails[0]);
+			Assert.Equal("action=user_details&best_score=7&selected_ship=SHIP1&selected_skin=SKIN #2&3", game.Server.UserDetails[0]);
 			TestGame.WaitFor(() => answer != null);
 			Assert.True(Time.realtimeSinceStartup - sent >= 2);
 			Assert.Equal("{\"status\":\"ok\"}", answer);
