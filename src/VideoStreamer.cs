@@ -59,6 +59,8 @@ public class VideoStreamer : MonoBehaviour
     public void Stop()
     {
         isPaused = false;
+        // Ends a PlayVideo still waiting on the player that is destroyed below.
+        StopAllCoroutines();
         if (videoPlayer != null)
         {
             videoPlayer.Stop();

@@ -148,6 +148,17 @@ public class AdTests
 			Assert.True(Music());
 			Assert.False(GameManager.Instance.WillOpenInHouseAd);
 			Assert.Contains("analytics: in_house_ad type=Full Screen Video status=End ad_id=launch-1", game.Log);
+
+			// Stopped while its file is not yet prepared, a video does not play with the next one.
+			InHouseAdData ad = new InHouseAdData { CachePath = Path.Combine(Application.temporaryCachePath, "next.mp4") };
+			streamer.Play(ad);
+			Host.Frame();
+			streamer.Stop();
+			Host.Frame();
+			ad.CachePath = Path.Combine(Application.temporaryCachePath, "launch.mp4");
+			streamer.Play(ad);
+			Host.Wait(0.2);
+			Assert.Equal(2, Count(game.Log, "video: playing"));
 		}
 	}
 

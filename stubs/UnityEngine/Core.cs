@@ -280,6 +280,11 @@ namespace UnityEngine
 			if (routine != null && routine.owner == this)
 				routine.done = true;
 		}
+
+		public void StopAllCoroutines()
+		{
+			Engine.StopCoroutines(this);
+		}
 	}
 
 	public class Transform : Component
