@@ -4,7 +4,7 @@ using UnityEngine;
 [RequireComponent(typeof(TextMeshPro))]
 public class RisingText : MonoBehaviour
 {
-    int alpha;
+    float alpha;
     float duration;
     float speed;
 
@@ -18,7 +18,7 @@ public class RisingText : MonoBehaviour
         this.gameObject.GetComponent<TextMeshPro>().text = text;
     }
 
-    private void Start()
+    private void Awake()
     {
         alpha = 255;
         duration = 5f;
@@ -28,11 +28,11 @@ public class RisingText : MonoBehaviour
     void Update()
     {
         Vector3 pos = transform.position;
-        pos.y += (speed / 10f) * Time.fixedDeltaTime;
+        pos.y += (speed / 10f) * Time.deltaTime;
         transform.position = pos;
         // Alpha drops by 1000/duration per second. With duration 5 that is 200 per second, so full
         // opacity 255 fades out in about 1.3 s.
-        alpha -= (int)((1000f * Time.deltaTime) / duration);
+        alpha -= (1000f * Time.deltaTime) / duration;
         Color32 faceColor = GetComponent<TextMeshPro>().faceColor;
         faceColor.a = (byte)alpha;
         gameObject.GetComponent<TextMeshPro>().faceColor = faceColor;

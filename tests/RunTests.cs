@@ -207,6 +207,17 @@ public class RunTests
 			Assert.Contains("vibrate: 20 ms", game.Log);
 			Assert.Contains("sound: one shot CoinCollected", game.Log);
 
+			// At a frame rate where a frame's fade is under one step of alpha, the text still fades out.
+			Object.FindObjectOfType<PlayerData>().isHasPower = true;
+			RisingText risen = Object.FindObjectsOfType<RisingText>().First(text => text.GetComponent<TextMeshPro>().text == "1");
+			float end = Time.realtimeSinceStartup + 3;
+			while (risen.gameObject.activeSelf && Time.realtimeSinceStartup < end)
+			{
+				Engine.Frame();
+				System.Threading.Thread.Sleep(1);
+			}
+			Assert.False(risen.gameObject.activeSelf);
+
 			GameObject bag = Drop(Levels.moneyPrefab, ship);
 			TestGame.WaitFor(() => !bag.activeSelf, 3);
 			Assert.Equal(6, SceneOneManager.CurrentDiamonds);
