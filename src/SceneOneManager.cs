@@ -106,6 +106,7 @@ public class SceneOneManager : GameSceneManager
 	void OnDisable()
 	{
 		timer.Elapsed -= elapsedEventHandler;
+		timer.Dispose();
 		imageAnimation.OnAnimationCompleted -= OnAnimationCompleted; // Unregister an event
 		adMob.RemoveRewardBasedVideoAdDelegates();
 		adMob.OnRewardAdClosed -= HandleRewardBasedVideoClosed;

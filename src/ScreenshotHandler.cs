@@ -32,6 +32,7 @@ public class ScreenshotHandler : MonoBehaviour
 
             byte[] byteArray = renderResult.EncodeToPNG();
             File.WriteAllBytes(path, byteArray);
+            Destroy(renderResult);
 
             // Releasing and clearing the target texture returns the camera to rendering on screen.
             RenderTexture.ReleaseTemporary(renderTexture);

@@ -44,7 +44,7 @@ public class Shuriken : MonoBehaviour
 		float rotateDir = 1.0f;
 
 		//Generate a random number to see if the spin goes clockwise
-		int randomNum = new System.Random().Next(0, 4);
+		int randomNum = Random.Range(0, 4);
 
 		//Check for even numbers
 		if (randomNum % 2 == 0)
