@@ -19,17 +19,17 @@ public static class AspectRatio
     /// </summary>
     public static Vector2 GetAspectRatio(float x, float y)
     {
-        float asepctRatio = (float)x / y;
+        float asepctRatio = x / y;
         int multiple = 0;
         while (true)
         {
             multiple++;
-            double roundOff = System.Math.Round((double)(asepctRatio * multiple), 2);
-            int floor = Mathf.RoundToInt(asepctRatio * multiple);
-            if (roundOff == floor)
+            double roundOff = System.Math.Round(asepctRatio * multiple, 2);
+            int rounded = Mathf.RoundToInt(asepctRatio * multiple);
+            if (roundOff == rounded)
                 break;
         }
         Debug.Log("Aspect ratio is " + asepctRatio * multiple + ":" + multiple + " (Resolution: " + x + "x" + y + ")");
-        return new Vector2((float)(Math.Round(asepctRatio * multiple, 2)), (float)multiple);
+        return new Vector2((float)Math.Round(asepctRatio * multiple, 2), multiple);
     }
 }
