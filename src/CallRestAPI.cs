@@ -46,12 +46,11 @@ public class CallRestAPI
         byte[] byteData = System.Text.Encoding.ASCII.GetBytes(jsonString.ToCharArray());
 
         UnityWebRequest www = new UnityWebRequest("https://www.google.com/", "POST");
-        www.uploadHandler = (UploadHandler)new UploadHandlerRaw(byteData);
+        www.uploadHandler = new UploadHandlerRaw(byteData);
         www.SetRequestHeader("Content-Type", "application/json");
 
         // Response
-        UnityEngine.Networking.DownloadHandlerBuffer dH = new UnityEngine.Networking.DownloadHandlerBuffer();
-        www.downloadHandler = dH;
+        www.downloadHandler = new DownloadHandlerBuffer();
 
         // Wait for REST call to complete
         yield return www.SendWebRequest();
@@ -79,8 +78,7 @@ public class CallRestAPI
             sb.Append("action");
             sb.Append("=");
             sb.Append(Uri.EscapeDataString(action));
-            int i = 0;
-           
+
             foreach (string key in bundle.Keys)
             {
                 string value;
@@ -90,7 +88,6 @@ public class CallRestAPI
                 sb.Append(Uri.EscapeDataString(key));
                 sb.Append("=");
                 sb.Append(Uri.EscapeDataString(value));
-                i++;
             }
         }
         url = sb.ToString();

@@ -661,7 +661,7 @@ public class PlayerController : MonoBehaviour
 			else if (GameManager.Instance.SelectedSkinName == "SKIN1")
 			{
 				ska.Skeleton.SetSkin("Skin1");
-				SetAnimation("Default", true); ;
+				SetAnimation("Default", true);
 			}
 			else if (GameManager.Instance.SelectedSkinName == "SKIN2")
 			{

@@ -90,7 +90,7 @@ public class SceneOneManager : GameSceneManager
 		timer.Elapsed += elapsedEventHandler;
 		// One tick every 1000 ms adds one score point. A System.Timers.Timer without a
 		// SynchronizingObject raises Elapsed on a thread-pool thread, not Unity's main thread.
-		timer.Interval = 1000; //1000
+		timer.Interval = 1000;
 		imageAnimation.OnAnimationCompleted += OnAnimationCompleted; // Register an event
 
 		adMob = new AdMob();
@@ -643,11 +643,7 @@ public class SceneOneManager : GameSceneManager
 
 		if (currentShip != null)
 		{
-			Vector3 nship = currentShip.transform.position;
-			nship.x = 0;
-			nship.y = 0;
-			nship.z = 0;
-			currentShip.transform.position = nship;
+			currentShip.transform.position = Vector3.zero;
 		}
 		videoStreamerGameOver.Stop();
 
@@ -695,11 +691,7 @@ public class SceneOneManager : GameSceneManager
 
 		if (currentShip != null)
 		{
-			Vector3 nship = currentShip.transform.position;
-			nship.x = 0;
-			nship.y = 0;
-			nship.z = 0;
-			currentShip.transform.position = nship;
+			currentShip.transform.position = Vector3.zero;
 		}
 	}
 

@@ -160,8 +160,7 @@ public class Shopping : MonoBehaviour
                     currentMaxScore = currentScore = GameManager.Instance.TotalDiamonds;
                     totalDiamondsText.text = GameManager.Instance.TotalDiamonds.ToString("#,###0");
                     ship.IsLocked = false;
-                    string str = JsonUtility.ToJson(shipDataHolder);
-                    GameManager.Instance.ShipData = str;
+                    GameManager.Instance.ShipData = JsonUtility.ToJson(shipDataHolder);
                     GameManager.Instance.SelectedShipName = ship.ShipName;
                     GameManager.Instance.SelectedSkinName = ship.SkinName;
                     SetDataOnGrid();
@@ -201,8 +200,6 @@ public class Shopping : MonoBehaviour
 
     public void HandleRewardBasedVideoRewarded(object sender, Reward args)
     {
-        string type = args.Type;
-        double amount = args.Amount;
         // Credits RewardVideoPoint rather than the reward's Amount. Raising currentMaxScore lets
         // Update count the label up.
         GameManager.Instance.TotalDiamonds += GameManager.Instance.RewardVideoPoint;

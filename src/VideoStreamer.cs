@@ -140,7 +140,7 @@ public class VideoStreamer : MonoBehaviour
             //Change scaling according to VideoPlayer height-width
             float width = videoPlayer.texture.width;
             float height = videoPlayer.texture.height;
-            float aspectRatio = (float)width / (float)height;
+            float aspectRatio = width / height;
 
             float viewWidth = videoBox.GetComponent<RectTransform>().rect.width;
             float viewHeight = videoBox.GetComponent<RectTransform>().rect.height;
@@ -179,11 +179,9 @@ public class VideoStreamer : MonoBehaviour
             if (buttonCloseVideo != null)
             {
                 Vector3 buttonPosition = buttonCloseVideo.GetComponent<RectTransform>().localPosition;
-                float buttonWidth = buttonCloseVideo.GetComponent<RectTransform>().rect.width;
                 // Moves the close button to xMin + width and yMin + height of the view's rect, the
                 // top-right corner in the view's local space.
                 buttonPosition.x = (videoView.GetComponent<RectTransform>().rect.xMin + width);
-                float buttonHeight = buttonCloseVideo.GetComponent<RectTransform>().rect.height;
                 buttonPosition.y = (videoView.GetComponent<RectTransform>().rect.yMin + height);
                 buttonCloseVideo.GetComponent<RectTransform>().localPosition = buttonPosition;
 
