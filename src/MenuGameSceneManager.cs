@@ -245,7 +245,7 @@ public class MenuGameSceneManager : GameSceneManager {
 
     IEnumerator ShowVideoView() {
         // Delay matches the fade length before the view swaps and music pauses.
-        yield return new WaitForSecondsRealtime(0.3f);
+        yield return new WaitForSecondsRealtime(fadeDuration);
         GameManager.Instance.BackgroundAudioManager.Pause(AudioManager.SoundName.BackgroundMusic);
         if (!isGameSceneLoading) {
             yield return StartCoroutine(FadeAndSwitchView("IN_HOUSE_AD"));
