@@ -25,7 +25,7 @@ public class AdMob
 	public event EventHandler<Reward> OnRewardAdRewarded;
 
 	public bool IsInterstitialAdWaitingForShow { get; set; }
-	public bool IsRewardBasedVideoAdWatingForShow { get; set; }
+	public bool IsRewardBasedVideoAdWaitingForShow { get; set; }
 
 	/// <summary>
 	/// The smart banner's size in world units: the width of the main camera's view by 50 dp.

@@ -19,17 +19,17 @@ public static class AspectRatio
     /// </summary>
     public static Vector2 GetAspectRatio(float x, float y)
     {
-        float asepctRatio = x / y;
+        float aspectRatio = x / y;
         int multiple = 0;
         while (true)
         {
             multiple++;
-            double roundOff = System.Math.Round(asepctRatio * multiple, 2);
-            int rounded = Mathf.RoundToInt(asepctRatio * multiple);
+            double roundOff = System.Math.Round(aspectRatio * multiple, 2);
+            int rounded = Mathf.RoundToInt(aspectRatio * multiple);
             if (roundOff == rounded)
                 break;
         }
-        Debug.Log("Aspect ratio is " + asepctRatio * multiple + ":" + multiple + " (Resolution: " + x + "x" + y + ")");
-        return new Vector2((float)Math.Round(asepctRatio * multiple, 2), multiple);
+        Debug.Log("Aspect ratio is " + aspectRatio * multiple + ":" + multiple + " (Resolution: " + x + "x" + y + ")");
+        return new Vector2((float)Math.Round(aspectRatio * multiple, 2), multiple);
     }
 }

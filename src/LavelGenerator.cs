@@ -27,9 +27,9 @@ public class LavelGenerator : MonoBehaviour {
 
     private List<GameItem> gameItemQueue = new List<GameItem>();
 
-    private Dictionary<ItemType, List<GameObject>> gameObjectDictonary = new Dictionary<ItemType, List<GameObject>>();
+    private Dictionary<ItemType, List<GameObject>> gameObjectDictionary = new Dictionary<ItemType, List<GameObject>>();
 
-    private Dictionary<ItemType, Sprite> spriteDictonary = new Dictionary<ItemType, Sprite>();
+    private Dictionary<ItemType, Sprite> spriteDictionary = new Dictionary<ItemType, Sprite>();
 
     private float defaultGap = 0.1f;
 
@@ -42,16 +42,16 @@ public class LavelGenerator : MonoBehaviour {
         shurikensSprites = Resources.LoadAll<Sprite>("Shurikens");
 
         Sprite shuriken1 = Resources.Load<Sprite>("Shurikens/Shuriken1");
-        spriteDictonary.Add(ItemType.SHURIKEN1, shuriken1);
+        spriteDictionary.Add(ItemType.SHURIKEN1, shuriken1);
 
         Sprite shuriken2 = Resources.Load<Sprite>("Shurikens/Shuriken2");
-        spriteDictonary.Add(ItemType.SHURIKEN2, shuriken2);
+        spriteDictionary.Add(ItemType.SHURIKEN2, shuriken2);
 
         Sprite shuriken3 = Resources.Load<Sprite>("Shurikens/Shuriken3");
-        spriteDictonary.Add(ItemType.SHURIKEN3, shuriken3);
+        spriteDictionary.Add(ItemType.SHURIKEN3, shuriken3);
 
         Sprite shuriken4 = Resources.Load<Sprite>("Shurikens/Shuriken4");
-        spriteDictonary.Add(ItemType.SHURIKEN4, shuriken4);
+        spriteDictionary.Add(ItemType.SHURIKEN4, shuriken4);
 
         isGameLavelCreated = false;
     }
@@ -86,7 +86,7 @@ public class LavelGenerator : MonoBehaviour {
         gameLavel2.Items.CopyTo(itemDetails, gameLavel0.Items.Length + gameLavel1.Items.Length);
         gameLavel3.Items.CopyTo(itemDetails, gameLavel0.Items.Length + gameLavel1.Items.Length + gameLavel2.Items.Length); 
 
-        InitilizeGameItemsQueue(itemDetails);
+        InitializeGameItemsQueue(itemDetails);
 
         // Clearing only nulls the temporary array; the queue has already copied what it needs into
         // GameItem objects.
@@ -168,7 +168,7 @@ public class LavelGenerator : MonoBehaviour {
     /// Reuses existing GameItem entries by position and only appends new ones, so replaying does
     /// not grow the queue past the largest level set.
     /// </summary>
-    private void InitilizeGameItemsQueue(ItemDetail[] itemDetails) {
+    private void InitializeGameItemsQueue(ItemDetail[] itemDetails) {
         float startTime = Time.time;
         float endTime = Time.time;
         int index = 0;
@@ -252,10 +252,10 @@ public class LavelGenerator : MonoBehaviour {
                 float gameObjectsWidth = (previousGameObject.GetComponent<Renderer>().bounds.size.x / 2) + (gameObject.GetComponent<Renderer>().bounds.size.x / 2) + gap;
                 float orientationDirection = gameItem.OrientationDirection;
                 Vector2 vectorDirection = Utility.DegreeToVector2(orientationDirection);
-                Vector2 distaneFromPreviosGameObject = (vectorDirection) * gameObjectsWidth;
+                Vector2 distanceFromPreviousGameObject = (vectorDirection) * gameObjectsWidth;
                 // Subtracting places the object behind the previous one relative to the direction
                 // of travel.
-                gameObjectOrigin -= distaneFromPreviosGameObject;
+                gameObjectOrigin -= distanceFromPreviousGameObject;
             }
             gameObject.transform.position = gameObjectOrigin;
             gameItem.gameObjects.Add(gameObject);
@@ -269,10 +269,10 @@ public class LavelGenerator : MonoBehaviour {
     /// </summary>
     private GameObject GenerateGameObject(GameItem gameItem, ItemType itemType) {
         List<GameObject> gameObjectList;
-        gameObjectDictonary.TryGetValue(itemType, out gameObjectList);
+        gameObjectDictionary.TryGetValue(itemType, out gameObjectList);
         if (gameObjectList == null) {
             gameObjectList = new List<GameObject>();
-            gameObjectDictonary.Add(itemType, gameObjectList);
+            gameObjectDictionary.Add(itemType, gameObjectList);
         }
         // Any inactive object in the type's list counts as free for reuse.
         GameObject gameObject = gameObjectList.Find(gObj => !gObj.activeInHierarchy);
@@ -296,10 +296,10 @@ public class LavelGenerator : MonoBehaviour {
         Vector3 localScale = Vector3.zero;
         switch (itemType) {
             case ItemType.NONE:
-            case ItemType.SHURIKEN1: { localScale = shurikenPrefab1.transform.localScale; SpriteRenderer spriteRenderer = gameObject.GetComponent<SpriteRenderer>(); Sprite sprite; spriteDictonary.TryGetValue(itemType, out sprite); spriteRenderer.sprite = sprite; Shuriken shurikenComponet = gameObject.GetComponent<Shuriken>(); shurikenComponet.speed = gameItem.Speed; } break;
-            case ItemType.SHURIKEN2: { localScale = shurikenPrefab2.transform.localScale; SpriteRenderer spriteRenderer = gameObject.GetComponent<SpriteRenderer>(); Sprite sprite; spriteDictonary.TryGetValue(ItemType.SHURIKEN2, out sprite); spriteRenderer.sprite = sprite; Shuriken shurikenComponet = gameObject.GetComponent<Shuriken>(); shurikenComponet.speed = gameItem.Speed; } break;
-            case ItemType.SHURIKEN3: { localScale = shurikenPrefab3.transform.localScale; SpriteRenderer spriteRenderer = gameObject.GetComponent<SpriteRenderer>(); Sprite sprite; spriteDictonary.TryGetValue(ItemType.SHURIKEN3, out sprite); spriteRenderer.sprite = sprite; Shuriken shurikenComponet = gameObject.GetComponent<Shuriken>(); shurikenComponet.speed = gameItem.Speed; } break;
-            case ItemType.SHURIKEN4: { localScale = shurikenPrefab4.transform.localScale; SpriteRenderer spriteRenderer = gameObject.GetComponent<SpriteRenderer>(); Sprite sprite; spriteDictonary.TryGetValue(ItemType.SHURIKEN4, out sprite); spriteRenderer.sprite = sprite; Shuriken shurikenComponet = gameObject.GetComponent<Shuriken>(); shurikenComponet.speed = gameItem.Speed; } break;
+            case ItemType.SHURIKEN1: { localScale = shurikenPrefab1.transform.localScale; SpriteRenderer spriteRenderer = gameObject.GetComponent<SpriteRenderer>(); Sprite sprite; spriteDictionary.TryGetValue(itemType, out sprite); spriteRenderer.sprite = sprite; Shuriken shurikenComponent = gameObject.GetComponent<Shuriken>(); shurikenComponent.speed = gameItem.Speed; } break;
+            case ItemType.SHURIKEN2: { localScale = shurikenPrefab2.transform.localScale; SpriteRenderer spriteRenderer = gameObject.GetComponent<SpriteRenderer>(); Sprite sprite; spriteDictionary.TryGetValue(ItemType.SHURIKEN2, out sprite); spriteRenderer.sprite = sprite; Shuriken shurikenComponent = gameObject.GetComponent<Shuriken>(); shurikenComponent.speed = gameItem.Speed; } break;
+            case ItemType.SHURIKEN3: { localScale = shurikenPrefab3.transform.localScale; SpriteRenderer spriteRenderer = gameObject.GetComponent<SpriteRenderer>(); Sprite sprite; spriteDictionary.TryGetValue(ItemType.SHURIKEN3, out sprite); spriteRenderer.sprite = sprite; Shuriken shurikenComponent = gameObject.GetComponent<Shuriken>(); shurikenComponent.speed = gameItem.Speed; } break;
+            case ItemType.SHURIKEN4: { localScale = shurikenPrefab4.transform.localScale; SpriteRenderer spriteRenderer = gameObject.GetComponent<SpriteRenderer>(); Sprite sprite; spriteDictionary.TryGetValue(ItemType.SHURIKEN4, out sprite); spriteRenderer.sprite = sprite; Shuriken shurikenComponent = gameObject.GetComponent<Shuriken>(); shurikenComponent.speed = gameItem.Speed; } break;
             case ItemType.SHURIKEN_RANDOM: {
                     localScale = shurikenPrefab1.transform.localScale;
                     // With no sprites under Resources/Shurikens the reused object keeps whatever
@@ -309,7 +309,7 @@ public class LavelGenerator : MonoBehaviour {
                         int randomIndex = UnityEngine.Random.Range(0, shurikensSprites.Length);
                         spriteRenderer.sprite = shurikensSprites[randomIndex];
                     }
-                    Shuriken shurikenComponet = gameObject.GetComponent<Shuriken>(); shurikenComponet.speed = gameItem.Speed;
+                    Shuriken shurikenComponent = gameObject.GetComponent<Shuriken>(); shurikenComponent.speed = gameItem.Speed;
                 }
                 break;
             case ItemType.COIN: { localScale = coinPrefab.transform.localScale; Diamond diamondComponent = gameObject.GetComponent<Diamond>(); diamondComponent.speed = gameItem.Speed; diamondComponent.animationSpeed = UnityEngine.Random.Range(0.4f, 0.8f); } break;

@@ -172,7 +172,7 @@ public class MenuGameSceneManager : GameSceneManager {
     }
 
     public void OpenAppStore() {
-        if (videoStreamer != null && videoStreamer.IsUserIntractionEnabled) {
+        if (videoStreamer != null && videoStreamer.IsUserInteractionEnabled) {
             InHouseAdData inHouseAdData = GameManager.Instance.FindInHouseAdData(GameManager.LaunchAdType);
             if (inHouseAdData != null) {
                 string storeURL = Application.platform == RuntimePlatform.Android ?

@@ -72,7 +72,7 @@ public class SceneOneManager : GameSceneManager
 	StringBuilder fpsStringBuilder = new StringBuilder();
 	InHouseAdData inHouseAdData = null;
 	int timeSpend = 0;
-	bool isUserRewared = false;
+	bool isUserRewarded = false;
 	bool isScoreUpdatingInProgress = false;
 	WaitForSeconds waitForSeconds = new WaitForSeconds(1f);
 	string path = null;
@@ -518,7 +518,7 @@ public class SceneOneManager : GameSceneManager
 	{
 		// Restart is ignored while an interstitial or reward ad is pending, so the ad cannot
 		// appear over a new run.
-		if (!adMob.IsInterstitialAdWaitingForShow && !adMob.IsRewardBasedVideoAdWatingForShow)
+		if (!adMob.IsInterstitialAdWaitingForShow && !adMob.IsRewardBasedVideoAdWaitingForShow)
 		{
 			StartCoroutine(GameRestart());
 			videoStreamerGameOver.Stop();
@@ -558,7 +558,7 @@ public class SceneOneManager : GameSceneManager
 		// interaction. Any other index is the game-over ad.
 		if (index == 0)
 		{
-			if (videoStreamerFullScreen == null || !videoStreamerFullScreen.IsUserIntractionEnabled)
+			if (videoStreamerFullScreen == null || !videoStreamerFullScreen.IsUserInteractionEnabled)
 			{
 				return;
 			}
@@ -699,14 +699,14 @@ public class SceneOneManager : GameSceneManager
 	/// Fade to opaque, swap panels, fade to clear. END additionally runs the animated totals after
 	/// the fades.
 	/// </summary>
-	IEnumerator SwitchView(SceneStatus sceneStatus, bool enableFadeIn = true, bool enablenFadeOut = true)
+	IEnumerator SwitchView(SceneStatus sceneStatus, bool enableFadeIn = true, bool enableFadeOut = true)
 	{
 		if (enableFadeIn)
 		{
 			yield return StartCoroutine(Fade(1f));
 		}
 		ManagePanelVisibility(sceneStatus);
-		if (enablenFadeOut)
+		if (enableFadeOut)
 		{
 			yield return StartCoroutine(Fade(0f));
 		}
@@ -802,8 +802,8 @@ public class SceneOneManager : GameSceneManager
 		float bestScore = GameManager.Instance.BestScore;
 		GameManager.Instance.LastSessionTime += GameManager.Instance.currentPlayedSession;
 		GameManager.Instance.TotalPlayedTime += GameManager.Instance.currentPlayedSession;
-		Animator rastartButtonAnimator = restartButton.GetComponent<Animator>();
-		rastartButtonAnimator.SetBool("Move", true);
+		Animator restartButtonAnimator = restartButton.GetComponent<Animator>();
+		restartButtonAnimator.SetBool("Move", true);
 		Animator shareButtonAnimator = shareButton.GetComponent<Animator>();
 		shareButtonAnimator.SetBool("Move", true);
 		Animator homeButtonAnimator = homeButton.GetComponent<Animator>();
@@ -854,11 +854,11 @@ public class SceneOneManager : GameSceneManager
 	{
 		if (adMob.IsAdLoaded(AdMob.AdType.RewardVideoAd))
 		{
-			adMob.IsRewardBasedVideoAdWatingForShow = false;
+			adMob.IsRewardBasedVideoAdWaitingForShow = false;
 			GameManager.Instance.BackgroundAudioManager.Stop(AudioManager.SoundName.BackgroundMusic);
 			// The continue happens only if the rewarded event arrives before the close event.
 			// Without a loaded ad the player continues at once.
-			isUserRewared = false;
+			isUserRewarded = false;
 			buttonContinuePlaying.gameObject.SetActive(false);
 			adMob.ShowAd(AdMob.AdType.RewardVideoAd);
 			Firebase.Analytics.FirebaseAnalytics.LogEvent("monetized_ad", "type", "RewardVideo");
@@ -872,7 +872,7 @@ public class SceneOneManager : GameSceneManager
 
 	public void HandleRewardBasedVideoClosed(object sender, EventArgs args)
 	{
-		if (isUserRewared)
+		if (isUserRewarded)
 		{
 			// The close event comes from the ad SDK, so the coroutine is started from
 			// Loom.QueueOnMainThread.
@@ -885,7 +885,7 @@ public class SceneOneManager : GameSceneManager
 
 	public void HandleRewardBasedVideoRewarded(object sender, GoogleMobileAds.Api.Reward args)
 	{
-		isUserRewared = true;
+		isUserRewarded = true;
 	}
 
 	public IEnumerator ContinueGame()

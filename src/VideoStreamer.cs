@@ -24,7 +24,7 @@ public class VideoStreamer : MonoBehaviour
     private bool isPaused;
     public bool enableAspectRatio = true;
 
-    public bool IsUserIntractionEnabled
+    public bool IsUserInteractionEnabled
     {
         get;
         private set;
@@ -201,14 +201,14 @@ public class VideoStreamer : MonoBehaviour
         isPaused = false;
         // Interaction stays off for 2 real seconds after start. Realtime is used so a timeScale of
         // 0 does not stretch the wait.
-        IsUserIntractionEnabled = false;
+        IsUserInteractionEnabled = false;
         if (OnVideoPlay != null)
         {
             Loom.QueueOnMainThread(() => OnVideoPlay(this.inHouseAdData));
         }
 
         yield return new WaitForSecondsRealtime(2);
-        IsUserIntractionEnabled = true;
+        IsUserInteractionEnabled = true;
 
         yield return null;
     }

@@ -139,7 +139,7 @@ public class AdTests
 			TestGame.Run("click InHouseVideoAdBoxStore");
 			Assert.DoesNotContain("open url:", game.Log);
 			VideoStreamer streamer = TestGame.Find<VideoStreamer>("VideoStreamer");
-			TestGame.WaitFor(() => streamer.IsUserIntractionEnabled);
+			TestGame.WaitFor(() => streamer.IsUserInteractionEnabled);
 			TestGame.Run("click InHouseVideoAdBoxStore");
 			Assert.Contains("open url: https://apps.example/launch", game.Log);
 
