@@ -171,7 +171,6 @@ public class LavelGenerator : MonoBehaviour {
     private void InitializeGameItemsQueue(ItemDetail[] itemDetails) {
         float startTime = Time.time;
         float endTime = Time.time;
-        int index = 0;
 
         // Null input leaves the queue and the shared round times untouched.
         if (itemDetails == null) {
@@ -182,8 +181,8 @@ public class LavelGenerator : MonoBehaviour {
         for (int i = 0; i < itemDetails.Length; i++) {
             ItemDetail itemDetail = itemDetails[i];
             GameItem gameItem = null;
-            if(index < gameItemQueue.Count) {
-                gameItem = gameItemQueue[index];
+            if(i < gameItemQueue.Count) {
+                gameItem = gameItemQueue[i];
                 gameItem.gameObjects.Clear();
                 gameItem.TimeInterval = itemDetail.TimeDiff;
                 // Timestamps are absolute game times, so a TimeDiff of 3 loaded at time 20 spawns
@@ -218,8 +217,6 @@ public class LavelGenerator : MonoBehaviour {
             if (gameItem.TimeStamp >= endTime) {
                 endTime = gameItem.TimeStamp;
             }
-
-            index++;                
         }
         // StartTime and EndTime are static, shared by every GameItem as one round window.
         GameItem.StartTime = startTime;
@@ -252,7 +249,7 @@ public class LavelGenerator : MonoBehaviour {
                 float gameObjectsWidth = (previousGameObject.GetComponent<Renderer>().bounds.size.x / 2) + (gameObject.GetComponent<Renderer>().bounds.size.x / 2) + gap;
                 float orientationDirection = gameItem.OrientationDirection;
                 Vector2 vectorDirection = Utility.DegreeToVector2(orientationDirection);
-                Vector2 distanceFromPreviousGameObject = (vectorDirection) * gameObjectsWidth;
+                Vector2 distanceFromPreviousGameObject = vectorDirection * gameObjectsWidth;
                 // Subtracting places the object behind the previous one relative to the direction
                 // of travel.
                 gameObjectOrigin -= distanceFromPreviousGameObject;
